@@ -7,10 +7,14 @@ namespace MivaLia
 {
     public partial class App : Application
     {
+        // 화면 크기(dp), MainActivity에서 설정
+        public static double ScreenWidth;
+        public static double ScreenHeight;
+
         public App()
         {
             InitializeComponent();
-            MainPage = new NavigationPage(new MainPage());
+            MainPage = new NavigationPage(new LoginPage());
         }
 
         protected override void OnStart()

@@ -5,6 +5,13 @@ namespace MivaLia
 {
     public partial class JoinPage : ContentPage
     {
+        Button B_Clear, B_Insert;
+        Image XX, I_Test123, I_Sign;
+        Entry E_Name, E_Phone;
+        ActivityIndicator activityIndicator;
+        RadioButton RB_Yes, RB_No;
+        Label L_Year, L_Month, L_Day, L_Name, L_Sign;
+
         /// <summary>
         /// Builds the page in code; handlers and fields are wired here.
         /// </summary>

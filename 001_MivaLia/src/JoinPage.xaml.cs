@@ -256,10 +256,8 @@ namespace MivaLia
                     cmd_insert.Parameters.AddWithValue("@warehouse", Common_Datas.Udept);
                     cmd_insert.Parameters.AddWithValue("@name", E_Name.Text);
                     cmd_insert.Parameters.AddWithValue("@phone", E_Phone.Text);
-                    cmd_insert.Parameters.AddWithValue("@image", "https://upload-server.example/mivalia/images/" + image_name);
-                    // The "d" format follows the device's current culture, so the stored date text
-                    // depends on the tablet's locale.
-                    cmd_insert.Parameters.AddWithValue("@mdate", DateTime.Now.ToString("d"));
+                    cmd_insert.Parameters.AddWithValue("@image", Common_Datas.UploadUrl + "images/" + image_name);
+                    cmd_insert.Parameters.AddWithValue("@mdate", DateTime.Now.ToString("yyyy-MM-dd"));
                     MySqlConnector.MySqlDataReader rdr_insert = cmd_insert.ExecuteReader();
 
                     conn.Close();
@@ -298,7 +296,7 @@ namespace MivaLia
 
             HttpClient httpClient = new HttpClient(new HttpClientHandler());
 
-            httpClient.BaseAddress = new Uri("https://upload-server.example/mivalia/");
+            httpClient.BaseAddress = new Uri(Common_Datas.UploadUrl);
 
             var form = new MultipartFormDataContent();
 

@@ -1,0 +1,8 @@
+namespace MivaLia.CommonCS
+{
+    // 플랫폼별 짧은 알림
+    public interface IMessage
+    {
+        void ShortAlert(string message);
+    }
+}
