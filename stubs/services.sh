@@ -5,6 +5,7 @@
 #    (port from MIVALIA_WEB_PORT; log /tmp/mivalia-web.log, pid /tmp/mivalia-web.pid)
 # At the end it prints the MIVALIA_DB and MIVALIA_UPLOAD settings for the app (it exports nothing).
 set -euo pipefail
+exec </dev/null  # piped host commands after this script are for the app, not for apt or dotnet
 
 here="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 repo="$(dirname "$here")"

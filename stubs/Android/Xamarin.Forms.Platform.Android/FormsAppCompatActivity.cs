@@ -86,6 +86,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 navigation.Pushed += (sender, e) =>
                 {
+                    if (navigation != Top())
+                        return;
                     var stack = navigation.Navigation.NavigationStack;
                     if (stack.Count > 1)
                         stack[stack.Count - 2].SendDisappearing();
@@ -93,6 +95,8 @@ namespace Xamarin.Forms.Platform.Android
                 };
                 navigation.Popped += (sender, e) =>
                 {
+                    if (navigation != Top())
+                        return;
                     e.Page.SendDisappearing();
                     Present(navigation.CurrentPage);
                 };
