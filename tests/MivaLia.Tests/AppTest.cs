@@ -78,11 +78,12 @@ namespace MivaLia.Tests
         }
 
         // The activity log is written in the background.
-        protected static void AssertLogged(string message, string uid)
+        protected static void AssertLogged(string where, params object[] values)
         {
-            for (int i = 0; i < 100 && Scalar("SELECT COUNT(*) FROM app_log WHERE message = @p0 AND uid = @p1", message, uid) == "0"; i++)
+            string sql = "SELECT COUNT(*) FROM app_log WHERE " + where;
+            for (int i = 0; i < 100 && Scalar(sql, values) == "0"; i++)
                 Thread.Sleep(50);
-            Assert.Equal("1", Scalar("SELECT COUNT(*) FROM app_log WHERE message = @p0 AND uid = @p1", message, uid));
+            Assert.Equal("1", Scalar(sql, values));
         }
 
         public void Dispose()

@@ -35,14 +35,14 @@ namespace MivaLia.Tests
             Assert.Contains("L_Udept: Label \"강남점\"", screen);
             Assert.Contains("L_User: Label \"홍길동\"", screen);
             Assert.Equal("홍길동", Preferences.Get("LoginID", ""));
-            AssertLogged("로그인 성공", "홍길동");
+            AssertLogged("message = @p0 AND uid = @p1", "로그인 성공", "홍길동");
         }
 
         [Fact]
         public void WrongPasswordAndEmptyFieldAreRefused()
         {
             Assert.Contains("[Toast] 아이디 또는 비밀번호 오류입니다.", Login("홍길동", "9999"));
-            AssertLogged("아이디 또는 비밀번호 오류입니다.", "홍길동");
+            AssertLogged("message = @p0 AND uid = @p1", "아이디 또는 비밀번호 오류입니다.", "홍길동");
             Assert.Contains("[Toast] 아이디 또는 비밀번호 오류입니다.", Run("type Uid 김신입", "type Upw ", "tap LoginBtn"));
             Assert.Equal("0", Scalar("SELECT COUNT(*) FROM app_log WHERE uid = '김신입'"));
             Assert.DoesNotContain("MainPage", Output);
@@ -58,7 +58,7 @@ namespace MivaLia.Tests
             Assert.Equal("4444", Scalar("SELECT pw FROM app_user WHERE user = '김신입'"));
             Assert.Contains("[Page] MainPage", Run("type E_Upw 2580", "tap ChangePwBtn"));
             Assert.Equal("2580/FALSE", Scalar("SELECT CONCAT(pw, '/', check_pw) FROM app_user WHERE user = '김신입'"));
-            AssertLogged("로그인 성공 - 초기 비밀번호 변경", "김신입");
+            AssertLogged("message = @p0 AND uid = @p1", "로그인 성공 - 초기 비밀번호 변경", "김신입");
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace MivaLia.Tests
             string output = Login("최매니저", "7777");
             Assert.Contains("[Toast] 매장 정보 오류입니다. 관리자에게 문의하세요", output);
             Assert.DoesNotContain("MainPage", output);
-            AssertLogged("로그인 실패 - 매장 정보 오류", "최매니저");
+            AssertLogged("message = @p0 AND uid = @p1", "로그인 실패 - 매장 정보 오류", "최매니저");
             Assert.Contains("[Page] MainPage", Run("type Uid 박매니저", "type Upw 5555", "tap LoginBtn"));
             Assert.Equal("부산점", Common_Datas.Selected_WH);
         }

@@ -31,6 +31,7 @@ namespace MivaLia.Tests
             Assert.Contains("[Page] ErrorPage", output);
             Assert.Contains("404", output);
             Assert.DoesNotContain("[Launcher]", output);
+            AssertLogged("page LIKE '%AutoUpdateView%' AND message LIKE '%404%'");
         }
     }
 }
