@@ -68,10 +68,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             var top = Top();
             if (top != null && !top.SendBackButtonPressed() && modals.Count > 0)
-                application().NavigationProxy.PopModalAsync();
+                Application.Current.NavigationProxy.PopModalAsync();
         }
-
-        static Application application() => Application.Current;
 
         static Page Top() => modals.Count > 0 ? modals[modals.Count - 1] : root;
 
