@@ -55,7 +55,7 @@ namespace MivaLia
                     MySqlDataReader myData = cmd.ExecuteReader();
 
                     Preferences.Set("LoginID", Common_Datas.Uid);
-                    Preferences.Set("LoginPW", E_Upw.Text);
+                    SecureStorage.SetAsync("LoginPW", E_Upw.Text);
                     LogActivity.Insert_Log(MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, "로그인 성공 - 초기 비밀번호 변경", Common_Datas.Uid, Common_Datas.Udept);
                     Application.Current.MainPage = new NavigationPage(new MainPage());
                     loginConn.Close();

@@ -163,7 +163,7 @@ namespace MivaLia
 				else
 				{
 					Preferences.Set("LoginID", Common_Datas.Uid);
-					Preferences.Set("LoginPW", Common_Datas.Upw);
+					SecureStorage.SetAsync("LoginPW", Common_Datas.Upw);
 
 					if (Common_Datas.Ugroup.Equals("매니저"))
 					{

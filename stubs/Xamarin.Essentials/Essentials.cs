@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials: the served package is only a reference build here, so these are
-// the few members MivaLia calls, made to work headless (preferences in a JSON file, a blank screenshot).
+// the few members MivaLia calls, made to work headless (preferences in a JSON file, a blank screenshot,
+// secure storage in a JSON file that only the owner may read).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +14,7 @@ namespace Xamarin.Essentials
     {
         static readonly object Gate = new object();
 
-        static string FilePath =>
+        internal static string FilePath =>
             Environment.GetEnvironmentVariable("MIVALIA_PREFS") is string p && p.Length > 0
                 ? p
                 // DoNotVerify: without it the path is "" when ~/.local/share does not exist yet (fresh CI machine).
@@ -32,17 +33,31 @@ namespace Xamarin.Essentials
                 return Load(FilePath).TryGetValue(key, out var value) ? value : defaultValue;
         }
 
-        public static void Set(string key, string value)
+        public static void Set(string key, string value) => Write(FilePath, key, value);
+
+        internal static void Write(string path, string key, string value, UnixFileMode? mode = null)
         {
             lock (Gate)
             {
-                var path = FilePath;
                 var all = Load(path);
                 all[key] = value;
                 var dir = Path.GetDirectoryName(Path.GetFullPath(path));
                 Directory.CreateDirectory(dir);
+                if (mode != null && !File.Exists(path))
+                    new FileStream(path, new FileStreamOptions { Mode = FileMode.CreateNew, Access = FileAccess.Write, UnixCreateMode = mode }).Dispose();
                 File.WriteAllText(path, JsonSerializer.Serialize(all));
             }
+        }
+    }
+
+    // Android keeps these values encrypted with a KeyStore key; there is no KeyStore here, so they are kept
+    // apart from the preferences, in a file beside them that only the owner may read.
+    public static class SecureStorage
+    {
+        public static Task SetAsync(string key, string value)
+        {
+            Preferences.Write(Path.ChangeExtension(Preferences.FilePath, ".secure.json"), key, value, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+            return Task.CompletedTask;
         }
     }
 

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace MivaLia.Tests
 {
-    // Each test: known staff, warehouses and members in MariaDB, then the app started on the headless device.
+    // Each test: known staff, warehouses and members in MariaDB, then the app started on a freshly installed headless device.
     public abstract class AppTest : IDisposable
     {
         protected static readonly string Www = Environment.GetEnvironmentVariable("MIVALIA_WWW") ?? "/tmp/mivalia-www";
@@ -24,7 +24,9 @@ namespace MivaLia.Tests
 
         protected AppTest()
         {
-            Environment.SetEnvironmentVariable("MIVALIA_PREFS", Path.Combine(Path.GetTempPath(), "mivalia-test-prefs.json"));
+            string prefs = Path.Combine(Path.GetTempPath(), "mivalia-test-prefs.json");
+            File.Delete(prefs);
+            Environment.SetEnvironmentVariable("MIVALIA_PREFS", prefs);
             Environment.SetEnvironmentVariable("MIVALIA_CACHE", Cache);
             Common_Datas.connStr = ConnStr;
             Common_Datas.UploadUrl = UploadUrl;

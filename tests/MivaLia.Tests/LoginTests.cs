@@ -35,6 +35,7 @@ namespace MivaLia.Tests
             Assert.Contains("L_Udept: Label \"강남점\"", screen);
             Assert.Contains("L_User: Label \"홍길동\"", screen);
             Assert.Equal("홍길동", Preferences.Get("LoginID", ""));
+            Assert.Equal("", Preferences.Get("LoginPW", ""));
             AssertLogged("message = @p0 AND uid = @p1", "로그인 성공", "홍길동");
         }
 
@@ -58,6 +59,7 @@ namespace MivaLia.Tests
             Assert.Equal("4444", Scalar("SELECT pw FROM app_user WHERE user = '김신입'"));
             Assert.Contains("[Page] MainPage", Run("type E_Upw 2580", "tap ChangePwBtn"));
             Assert.Equal("2580/FALSE", Scalar("SELECT CONCAT(pw, '/', check_pw) FROM app_user WHERE user = '김신입'"));
+            Assert.Equal("", Preferences.Get("LoginPW", ""));
             AssertLogged("message = @p0 AND uid = @p1", "로그인 성공 - 초기 비밀번호 변경", "김신입");
         }
 
