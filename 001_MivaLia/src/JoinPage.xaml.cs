@@ -478,11 +478,11 @@ namespace MivaLia
                 E_Phone.MaxLength = 11;
 
                 // This keeps the caret on the same digit after the hyphens are removed. Positions
-                // 0 to 3 sit before both hyphens. Positions 4 to 7 lose one place and later
+                // 0 to 3 sit before both hyphens. Positions 4 to 8 lose one place and later
                 // positions lose two. For example, a caret at 9 in "010-1234-5678" moves to 7.
                 if (cur_int < 4)
                     E_Phone.CursorPosition = cur_int;
-                else if(cur_int > 3 && cur_int < 8)
+                else if(cur_int > 3 && cur_int < 9)
                     E_Phone.CursorPosition = cur_int - 1;
                 else
                     E_Phone.CursorPosition = cur_int - 2;
