@@ -444,7 +444,7 @@ namespace MivaLia
                 }
                 // Non-digit input is rolled back unless the field already holds hyphens, so the
                 // formatted value set on unfocus survives.
-                if (!new_str.All(char.IsDigit) && !E_Phone.Text.Contains("-"))
+                if (!new_str.All(char.IsDigit) && !old_str.Contains("-"))
                 {
                     E_Phone.Text = old_str;
 

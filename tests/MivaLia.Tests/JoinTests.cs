@@ -76,6 +76,7 @@ namespace MivaLia.Tests
         {
             Assert.Contains("E_Phone: Entry \"010\"", Run("type E_Phone 01", "screen"));
             Assert.Contains("E_Phone: Entry \"010\"", Run("type E_Phone 0101a", "screen"));
+            Assert.Contains("E_Phone: Entry \"010\" focused", Run("type E_Phone 010-1234567", "screen"));
             Assert.Contains("E_Phone: Entry \"010-1234-5678\"", Run("type E_Phone 01012345678", "type E_Name 홍길동", "screen"));
             Assert.Contains("E_Phone: Entry \"01012345678\" focused", Run("type E_Phone 010123456789", "screen"));
         }
