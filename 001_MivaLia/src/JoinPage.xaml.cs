@@ -292,13 +292,13 @@ namespace MivaLia
             // shown, including the name, phone and signature.
             var screenshot = await Screenshot.CaptureAsync();
 
-            var stream = await screenshot.OpenReadAsync(ScreenshotFormat.Png);
+            using var stream = await screenshot.OpenReadAsync(ScreenshotFormat.Png);
 
-            HttpClient httpClient = new HttpClient(new HttpClientHandler());
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler());
 
             httpClient.BaseAddress = new Uri(Common_Datas.UploadUrl);
 
-            var form = new MultipartFormDataContent();
+            using var form = new MultipartFormDataContent();
 
             var content = new StreamContent(stream);
 
