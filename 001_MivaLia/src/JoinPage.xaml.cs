@@ -215,6 +215,8 @@ namespace MivaLia
         {
             if(ValidityCheck())
             {
+                // 가입 is disabled until the insert ends, so a second tap cannot sign the same customer up twice.
+                B_Insert.IsEnabled = false;
                 activityIndicator.IsRunning = true;
 
                 // The one-second delay lets the activity indicator appear before the insert.
@@ -223,6 +225,7 @@ namespace MivaLia
                 await Insert_Server();
 
                 activityIndicator.IsRunning = false;
+                B_Insert.IsEnabled = true;
 
                 E_Name.Focus();
             }
@@ -399,6 +402,7 @@ namespace MivaLia
                         {
                             if (await DisplayAlert(Common_Datas.GetAppName, "확인을 누르면 가입 됩니다.", "확인", "취소"))
                             {
+                                B_Insert.IsEnabled = false;
                                 activityIndicator.IsRunning = true;
 
                                 await Task.Delay(1000);
@@ -406,6 +410,7 @@ namespace MivaLia
                                 await Insert_Server();
 
                                 activityIndicator.IsRunning = false;
+                                B_Insert.IsEnabled = true;
                             }
 
                         E_Name.Focus();

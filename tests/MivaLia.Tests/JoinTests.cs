@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace MivaLia.Tests
@@ -55,7 +57,12 @@ namespace MivaLia.Tests
             Assert.Contains("[Toast] 개인정보의 제공에 미동의 시 가입할 수 없습니다.", Run("tap RB_Yes", "tap RB_No", "tap B_Insert"));
             Assert.Contains("I_Sign: Image empty", Run("tap RB_Yes", "tap I_Sign", "tap B_Save", "screen"));
             Assert.Contains("[Toast] 서명란에 서명해주세요.", Run("tap B_Insert"));
-            Assert.Contains("[Toast] 가입되었습니다.", Run("tap I_Sign", "draw 5,5 50,60", "tap B_Save", "tap B_Insert"));
+            Run("tap I_Sign", "draw 5,5 50,60", "tap B_Save");
+            // a second tap while the first one's insert still waits
+            var first = Task.Run(() => Run("tap B_Insert"));
+            Thread.Sleep(200);
+            Assert.Contains("[Host] B_Insert is disabled", Run("tap B_Insert"));
+            Assert.Contains("[Toast] 가입되었습니다.", first.Result);
             Assert.Equal($"강남점/이순신/010-5555-6666/{DateTime.Now:yyyy-MM-dd}/0", Members());
         }
 
