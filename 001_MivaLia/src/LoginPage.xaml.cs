@@ -236,6 +236,7 @@ namespace MivaLia
 
             l_sqlStr = "CALL `App_Login`('Get_GNames', '', '', '', '')";
 			var reader = await Common_Datas.ExeSQL(method,l_sqlStr, Common_Datas.LOG_TYPES.LOG_QUERY);
+			G_Snames.Clear();
 			G_Snames.Add("본사_main");
 
 			if(reader.HasRows)
