@@ -158,7 +158,7 @@ namespace MivaLia
             {
                 Color = Color.Red,
                 IsRunning = false,
-                Opacity = 50
+                Opacity = 0.5
             };
             formGrid.Children.Add(activityIndicator, 0, 13, 5, 15);
 
