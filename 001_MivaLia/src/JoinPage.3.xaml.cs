@@ -24,8 +24,8 @@ namespace MivaLia
         {
             string columNames = $"{TableName}{Query}";
 
-            MySqlConnection Com_Conn = new MySqlConnection(WebServiceUrl.Instance.NioConn);
-            MySqlCommand Com_Comm = new MySqlCommand($"INSERT INTO {columNames}", Com_Conn);
+            using MySqlConnection Com_Conn = new MySqlConnection(WebServiceUrl.Instance.NioConn);
+            using MySqlCommand Com_Comm = new MySqlCommand($"INSERT INTO {columNames}", Com_Conn);
 
             if (Parameters != null)
             {
