@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts what MivaLia needs to run headless on this machine (run as root; safe to run again):
-#  - MariaDB (installed from Debian's packages if missing), loaded with 001_MivaLia/db/mivalia.sql
+#  - MariaDB (installed from Debian's packages if missing), loaded with MivaLia/db/mivalia.sql
 #  - stubs/WebServer, the stand-in for the company's web server, on http://127.0.0.1:5080
 #    (port from MIVALIA_WEB_PORT; log /tmp/mivalia-web.log, pid /tmp/mivalia-web.pid)
 # At the end it prints the MIVALIA_DB and MIVALIA_UPLOAD settings for the app (it exports nothing).
@@ -35,8 +35,8 @@ if ! db_up; then
   db_up || { echo "MariaDB did not answer within 60 s" >&2; exit 1; }
 fi
 
-echo "loading 001_MivaLia/db/mivalia.sql"
-mariadb < "$repo/001_MivaLia/db/mivalia.sql"
+echo "loading MivaLia/db/mivalia.sql"
+mariadb < "$repo/MivaLia/db/mivalia.sql"
 
 # --- web server stand-in ---------------------------------------------------
 if ! port_up; then

@@ -1,5 +1,5 @@
 -- MivaLia database: schema, app user and login procedure.
--- Run as the MariaDB root user:  mariadb < 001_MivaLia/db/mivalia.sql
+-- Run as the MariaDB root user:  mariadb < MivaLia/db/mivalia.sql
 -- Safe to run more than once.
 
 -- Tables and the procedure's parameters all take the database's collation
