@@ -6,7 +6,7 @@ namespace MivaLia
     public partial class JoinPage : ContentPage
     {
         Button B_Clear, B_Insert;
-        Image XX, I_Test123, I_Sign;
+        Image I_Hidden, I_Logo, I_Sign;
         Entry E_Name, E_Phone;
         ActivityIndicator activityIndicator;
         RadioButton RB_Yes, RB_No;
@@ -49,8 +49,8 @@ namespace MivaLia
             B_Insert.Clicked += Insert_Clicked;
             pageGrid.Children.Add(B_Insert, 1, 0);
 
-            XX = new Image { IsVisible = false };
-            pageGrid.Children.Add(XX, 0, 2, 1, 2);
+            I_Hidden = new Image { IsVisible = false };
+            pageGrid.Children.Add(I_Hidden, 0, 2, 1, 2);
 
             var formFrame = new Frame { BorderColor = Color.Black };
             var formStack = new StackLayout();
@@ -66,12 +66,12 @@ namespace MivaLia
                 formGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(stars, GridUnitType.Star) });
             }
 
-            I_Test123 = new Image
+            I_Logo = new Image
             {
                 Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = "MivaLia.Images.bonita.png" }).ProvideValue(null),
                 Aspect = Aspect.AspectFit
             };
-            formGrid.Children.Add(I_Test123, 4, 9, 0, 1);
+            formGrid.Children.Add(I_Logo, 4, 9, 0, 1);
 
             var titleLabel = new Label
             {
