@@ -36,7 +36,7 @@ namespace MivaLia
 			}
 			else
 			{
-				Newwork_False();
+				Network_False();
 			}
 
 		}
@@ -57,7 +57,7 @@ namespace MivaLia
 		}
 
 		//인터넷 연결 안 되있음.
-		public void Newwork_False()
+		public void Network_False()
 		{
 			L_ErrT.Text = "인터넷 연결을 찾을 수 없습니다.";
 			L_ErrMsg.Text = "네트워크 케이블, 모뎀, 라우터 또는 Wi-Fi를 확인하여 인터넷을 연결 하고 다시 시도해주세요.";
@@ -76,7 +76,7 @@ namespace MivaLia
 			}
 			else
 			{//인터넷 연결 안 되있으면,
-				Newwork_False();
+				Network_False();
 			}
 		}
 
