@@ -24,7 +24,7 @@ namespace MivaLia
             if(App.ScreenWidth < 800)
             {
                 Resources["dFontSize"] = Application.Current.Resources["SmallSize"];
-                Resources["dhFontSize"] = Application.Current.Resources["MircoSize"];
+                Resources["dhFontSize"] = Application.Current.Resources["MicroSize"];
             }
 
             Clear_Data();

@@ -29,11 +29,11 @@ namespace MivaLia
             if (App.ScreenWidth < 800)
             {
                 this.Resources["dFontSize"] = Application.Current.Resources["SmallSize"];
-                this.Resources["dmFontSize"] = Application.Current.Resources["MircoSize"];
+                this.Resources["dmFontSize"] = Application.Current.Resources["MicroSize"];
             }
             else
             { 
-                this.Resources["dFontSize"] = Application.Current.Resources["LageSize"];
+                this.Resources["dFontSize"] = Application.Current.Resources["LargeSize"];
                 this.Resources["dmFontSize"] = Application.Current.Resources["SmallSize"];
             }
         }
