@@ -54,7 +54,7 @@ namespace MivaLia
         }
         #endregion
 
-        #region RaiosButton Changed
+        #region RadioButton Changed
         private void RB_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
             string temp = ((RadioButton)sender).Value.ToString();
@@ -135,7 +135,7 @@ namespace MivaLia
 
         public bool ValidityCheck()
         {
-            bool b = false;
+            bool retval = false;
 
             // 이름, 번호, 서명 벨리데이션 체크
             if (string.IsNullOrEmpty(E_Name.Text))
@@ -191,7 +191,7 @@ namespace MivaLia
                     }
                     else
                     {
-                        b = true;
+                        retval = true;
                     }
                     conn.Close();
                 }
@@ -208,7 +208,7 @@ namespace MivaLia
                 conn.Close();
             }
 
-            return b;
+            return retval;
         }
 
         private async void Insert_Clicked(object sender, EventArgs e)

@@ -44,10 +44,10 @@ namespace MivaLia
             int l_ret = 0;
             bool bRet = false;
 
-            var getAssemblT = typeof(LoginPage).Assembly.GetName();
-			var version = getAssemblT.Version;
+            var assemblyName = typeof(LoginPage).Assembly.GetName();
+			var version = assemblyName.Version;
 
-			LAppName.Text = getAssemblT.Name.ToString ();
+			LAppName.Text = assemblyName.Name.ToString ();
 			LFileVersion.Text = version.ToString ();
 			LCopyright.Text = AssemblyCopyright ();
 

@@ -29,8 +29,8 @@ namespace MivaLia
         {
             // Disabled first so a second tap during the await cannot dismiss twice.
             B_Save.IsEnabled = false;
-            var dg = await MainSignaturePad.GetImageStreamAsync(SignatureImageFormat.Png);
-            Dismiss((MemoryStream)dg);
+            var signature = await MainSignaturePad.GetImageStreamAsync(SignatureImageFormat.Png);
+            Dismiss((MemoryStream)signature);
         }
     }
 }

@@ -59,8 +59,8 @@ namespace MivaLia
 
         public void Get_Member_Gb_No(string b_name)
         {
-            int i__gb = 0;
-            string sq__limit = string.Empty;
+            int i_gb = 0;
+            string sq_limit = string.Empty;
 
             // Only this exact text selects the pending list; any other value falls through to the
             // done list.
@@ -70,8 +70,8 @@ namespace MivaLia
                 F_List_Yes.IsVisible = false;
                 F_List_No.IsVisible = true;
 
-                i__gb = 0;
-                sq__limit = string.Empty ;
+                i_gb = 0;
+                sq_limit = string.Empty ;
                 // The list is reused, so the old reference is cleared to force the view to pick up
                 // the refill; if no rows come back it stays null and the EmptyView text shows.
                 CV_MemberList_No.ItemsSource = null; 
@@ -83,8 +83,8 @@ namespace MivaLia
                 F_List_Yes.IsVisible = true;
                 F_List_No.IsVisible = false;
 
-                i__gb = 1;
-                sq__limit = "LIMIT 300"; 
+                i_gb = 1;
+                sq_limit = "LIMIT 300"; 
                 CV_MemberList_Yes.ItemsSource = null; 
                 b_name = "등록 조회";
             }
@@ -96,7 +96,7 @@ namespace MivaLia
                 // gb 0 is pending and 1 is done; the int is set in code, while the store comes in
                 // as a parameter. Pending rows are unlimited; done rows are cut to the 300 newest
                 // by wdate.
-                string sql = $"SELECT idx, name, phone, DATE_FORMAT(mdate, '%m월 %d일') AS mdate, if(gb = 0, '완료처리', '완료') AS gb FROM m_memberlist WHERE gb = {i__gb} AND warehouse = @warehouse ORDER BY wdate DESC {sq__limit}";
+                string sql = $"SELECT idx, name, phone, DATE_FORMAT(mdate, '%m월 %d일') AS mdate, if(gb = 0, '완료처리', '완료') AS gb FROM m_memberlist WHERE gb = {i_gb} AND warehouse = @warehouse ORDER BY wdate DESC {sq_limit}";
                 MySqlCommand comm = new MySqlCommand(sql, conn);
                 comm.Parameters.AddWithValue("@warehouse", Common_Datas.Udept);
                 MySqlDataReader rd = comm.ExecuteReader();
