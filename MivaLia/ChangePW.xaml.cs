@@ -52,7 +52,7 @@ namespace MivaLia
                     MySqlCommand cmd = new MySqlCommand(query , loginConn);
                     cmd.Parameters.AddWithValue("@Upw", E_Upw.Text);
                     cmd.Parameters.AddWithValue("@Uid", Common_Datas.Uid);
-                    MySqlDataReader myData = cmd.ExecuteReader();
+                    cmd.ExecuteReader();
 
                     Preferences.Set("LoginID", Common_Datas.Uid);
                     SecureStorage.SetAsync("LoginPW", E_Upw.Text);

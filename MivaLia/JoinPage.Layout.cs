@@ -68,7 +68,7 @@ namespace MivaLia
 
             I_Logo = new Image
             {
-                Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = "MivaLia.Images.bonita.png" }).ProvideValue(null),
+                Source = (ImageSource)new ImageResourceExtension { Source = "MivaLia.Images.bonita.png" }.ProvideValue(null),
                 Aspect = Aspect.AspectFit
             };
             formGrid.Children.Add(I_Logo, 4, 9, 0, 1);

@@ -22,10 +22,8 @@ namespace MivaLia
         // 정보 저장
         async Task<bool> NioInsert(string TableName, string Query, Dictionary<string, object> Parameters)
         {
-            string columNames = $"{TableName}{Query}";
-
             using MySqlConnection Com_Conn = new MySqlConnection(WebServiceUrl.Instance.NioConn);
-            using MySqlCommand Com_Comm = new MySqlCommand($"INSERT INTO {columNames}", Com_Conn);
+            using MySqlCommand Com_Comm = new MySqlCommand($"INSERT INTO {TableName}{Query}", Com_Conn);
 
             if (Parameters != null)
             {

@@ -57,11 +57,9 @@ namespace MivaLia
         #region RadioButton Changed
         private void RB_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            string temp = ((RadioButton)sender).Value.ToString();
-
             // b_yes is true only while the radio button with the value "Yes" reports a change. Any
             // other button sets it to false.
-            if (temp.Equals("Yes"))
+            if (((RadioButton)sender).Value.ToString().Equals("Yes"))
                 b_yes = true;
             else
                 b_yes = false;
@@ -173,7 +171,7 @@ namespace MivaLia
                     conn.Open();
 
                     // 가입여부 체크
-                    MySqlConnector.MySqlCommand cmd_check = new MySqlConnector.MySqlCommand("SELECT warehouse, DATE_FORMAT(mdate, '%Y-%m-%d') AS mdate FROM m_memberlist WHERE NAME = @name AND phone = @phone GROUP BY name, phone ", (MySqlConnector.MySqlConnection)conn);
+                    MySqlConnector.MySqlCommand cmd_check = new MySqlConnector.MySqlCommand("SELECT warehouse, DATE_FORMAT(mdate, '%Y-%m-%d') AS mdate FROM m_memberlist WHERE NAME = @name AND phone = @phone GROUP BY name, phone ", conn);
                     cmd_check.Parameters.AddWithValue("@name", E_Name.Text);
                     cmd_check.Parameters.AddWithValue("@phone", E_Phone.Text);
                     MySqlConnector.MySqlDataReader rdr_date = cmd_check.ExecuteReader();
@@ -255,13 +253,13 @@ namespace MivaLia
 
                 if (b_up.Equals(true))
                 {
-                    MySqlConnector.MySqlCommand cmd_insert = new MySqlConnector.MySqlCommand("INSERT INTO m_memberlist(warehouse, name, phone, image, mdate, gb) VALUE (@warehouse, @name, @phone, @image, @mdate, 0)", (MySqlConnector.MySqlConnection)conn);
+                    MySqlConnector.MySqlCommand cmd_insert = new MySqlConnector.MySqlCommand("INSERT INTO m_memberlist(warehouse, name, phone, image, mdate, gb) VALUE (@warehouse, @name, @phone, @image, @mdate, 0)", conn);
                     cmd_insert.Parameters.AddWithValue("@warehouse", Common_Datas.Udept);
                     cmd_insert.Parameters.AddWithValue("@name", E_Name.Text);
                     cmd_insert.Parameters.AddWithValue("@phone", E_Phone.Text);
                     cmd_insert.Parameters.AddWithValue("@image", Common_Datas.UploadUrl + "images/" + image_name);
                     cmd_insert.Parameters.AddWithValue("@mdate", DateTime.Now.ToString("yyyy-MM-dd"));
-                    MySqlConnector.MySqlDataReader rdr_insert = cmd_insert.ExecuteReader();
+                    cmd_insert.ExecuteReader();
 
                     conn.Close();
 
@@ -476,9 +474,7 @@ namespace MivaLia
             // it back to 11 digits, which fits MaxLength 11 again.
             if (E_Phone.Text.Length == 13)
             {
-                string d_temp = E_Phone.Text.Replace("-", "");
-
-                E_Phone.Text = d_temp;
+                E_Phone.Text = E_Phone.Text.Replace("-", "");
 
                 E_Phone.MaxLength = 11;
 
@@ -504,15 +500,13 @@ namespace MivaLia
 
             if (E_Phone.Text.Length == 11)
             {
-                string b_temp = E_Phone.Text;
-
                 // MaxLength is raised to 13 before the text is set, or the entry would cut the
                 // 13-character hyphenated form back to 11. For example, "01012345678" becomes
                 // "010-1234-5678": a hyphen goes in at index 3, then at index 8 of the lengthened
                 // string.
                 E_Phone.MaxLength = 13;
 
-                E_Phone.Text = b_temp.Insert(3, "-").Insert(8, "-");
+                E_Phone.Text = E_Phone.Text.Insert(3, "-").Insert(8, "-");
             }
 
             E_Phone.TextChanged += E_Phone_TextChanged;

@@ -45,10 +45,9 @@ namespace MivaLia
             bool bRet = false;
 
             var assemblyName = typeof(LoginPage).Assembly.GetName();
-			var version = assemblyName.Version;
 
-			LAppName.Text = assemblyName.Name.ToString ();
-			LFileVersion.Text = version.ToString ();
+			LAppName.Text = assemblyName.Name;
+			LFileVersion.Text = assemblyName.Version.ToString ();
 			LCopyright.Text = AssemblyCopyright ();
 
 			Common_Datas.GetAppName = LAppName.Text;

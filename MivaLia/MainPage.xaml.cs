@@ -49,8 +49,7 @@ namespace MivaLia
 
         public async void END_APP()
         {
-            bool IsCheck = await DisplayAlert($"{Common_Datas.GetAppName}", $"프로그램을 종료합니다.", "확인", "취소");
-            if (IsCheck)
+            if (await DisplayAlert(Common_Datas.GetAppName, "프로그램을 종료합니다.", "확인", "취소"))
             {
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
             }

@@ -145,7 +145,7 @@ namespace MivaLia
                 string sql = "UPDATE m_memberlist SET gb = 1 WHERE idx = @idx";
                 MySqlCommand comm = new MySqlCommand(sql, conn);
                 comm.Parameters.AddWithValue("@idx", list.M_Idx);
-                MySqlDataReader rd = comm.ExecuteReader();
+                comm.ExecuteReader();
 
                 Android.Widget.Toast.MakeText(Android.App.Application.Context, "등록되었습니다.", Android.Widget.ToastLength.Short).Show();
                 // Reloads the pending list so the marked row drops out; this opens a second
